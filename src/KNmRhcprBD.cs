@@ -40,7 +40,7 @@ namespace KNmRhcprBD
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver arguments and logs in again with the
         /// last ProgramLogin input. A login result of 1 is turned into a COMException that carries
-        /// the server's error text.
+        /// the error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -57,6 +57,9 @@ namespace KNmRhcprBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            // The channel being replaced may already be broken, so it is aborted, not closed.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KNmRhcprBD.ServiceReference.IKNmRhcprWCF>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -289,8 +292,8 @@ namespace KNmRhcprBD
         }
 
         /// <summary>
-        /// Returns the server's result code. The input is kept in g_data_in so InicializaServer can
-        /// log in again later.
+        /// Returns the server's result code, or 1 with the exception's text when the server can't be
+        /// reached. The input is kept in g_data_in so InicializaServer can log in again later.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -313,13 +316,13 @@ namespace KNmRhcprBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
