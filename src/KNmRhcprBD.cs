@@ -8,7 +8,7 @@ namespace KNmRhcprBD
     [Guid("1226B327-2459-492A-A9C8-A0CBC2AD125F")]
     public interface IProgramClient
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -29,8 +29,8 @@ namespace KNmRhcprBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmRhcpr()
@@ -44,7 +44,7 @@ namespace KNmRhcprBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // ProgramLogin overwrites g_data_in with the same value, so the stored login input is
             // unchanged by a reconnect.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -53,14 +53,14 @@ namespace KNmRhcprBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             // The channel being replaced may already be broken, so it is aborted, not closed.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<KNmRhcprBD.ServiceReference.IKNmRhcprWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmRhcprBD.ServiceReference.IKNmRhcprWCF>(pStServidor, pStPuerto).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
