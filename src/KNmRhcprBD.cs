@@ -448,8 +448,7 @@ namespace KNmRhcprBD
             try
             {
                 object[] ldatain = (object[])pDataIN;
-                int result = com.GenerarRMT(ldatain);
-                return result;
+                return com.GenerarRMT(ldatain);
             }
             catch (FaultException ex)
             {
